@@ -1,0 +1,54 @@
+// The start: does the engine's part (builds the scene, sets what a scene would serialize, sends the
+// engine's messages) and prints what the game's own code did.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Game;
+using UnityEngine;
+using UnityEngine.AI;
+
+public static class Program
+{
+    private static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+
+    private static OffMeshLink Link(string name, Vector3 start, Vector3 end)
+    {
+        OffMeshLink link = new GameObject(name).AddComponent<OffMeshLink>();
+        link.startTransform = new GameObject(name + " start").transform;
+        link.startTransform.position = start;
+        link.endTransform = new GameObject(name + " end").transform;
+        link.endTransform.position = end;
+        link.biDirectional = true;
+        return link;
+    }
+
+    public static void Main()
+    {
+        // Navigation: a crossing edged by two links, and two paths over network vertices.
+        OffMeshLink start = Link("left link", new Vector3(0, 0, 0), new Vector3(0, 0, 6));
+        OffMeshLink end = Link("right link", new Vector3(4, 0, 0), new Vector3(4, 0, 6));
+        OffMeshArea area = new GameObject("crossing").AddComponent<OffMeshArea>();
+        Set(area, "m_areaStart", start);
+        Set(area, "m_areaEnd", end);
+        Set(area, "m_areaLinks", new[] { start, end });
+        Console.WriteLine("area start " + area.StartSideLeft + " " + area.StartSideRight + ", end " + area.EndSideLeft + " " + area.EndSideRight + ", links " + area.Links.Length + ", bidirectional " + area.BiDirectional);
+
+        List<PathingNetwork.Vertex> vertices = new List<PathingNetwork.Vertex>
+        {
+            new PathingNetwork.Vertex(new Vector3(0, 0, 0), false),
+            new PathingNetwork.Vertex(new Vector3(0, 0, 6), true),
+            new PathingNetwork.Vertex(new Vector3(8, 0, 12), false),
+        };
+        NavigationPath complete = new NavigationPath();
+        complete.InitializeNavigationPathComplete(vertices);
+        Console.WriteLine("complete path: " + complete.Status + ", " + complete.NavigationCorners.Count + " corners, distance " + complete.PathDistance);
+        complete.DrawDebug();
+
+        NavigationPath partial = new NavigationPath();
+        partial.InitializeNavigationPathPartial(vertices.GetRange(0, 2), new PathingNetwork.Vertex(new Vector3(3, 0, 10), false));
+        Console.WriteLine("partial path: " + partial.Status + ", closest unreachable " + partial.ClosestUnreachablePosition + ", gap " + partial.ClosestPossibleDistance);
+    }
+}
