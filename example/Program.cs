@@ -3,7 +3,10 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text;
 using Game;
+using Game.GameData;
+using OEIFormats.FlowCharts;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -12,6 +15,15 @@ public static class Program
     private static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+    }
+
+    private static readonly List<GameObject> s_scene = new List<GameObject>();
+
+    private static T Add<T>() where T : Component, new()
+    {
+        GameObject gameObject = new GameObject(typeof(T).Name);
+        s_scene.Add(gameObject);
+        return gameObject.AddComponent<T>();
     }
 
     private static OffMeshLink Link(string name, Vector3 start, Vector3 end)
@@ -50,5 +62,36 @@ public static class Program
         NavigationPath partial = new NavigationPath();
         partial.InitializeNavigationPathPartial(vertices.GetRange(0, 2), new PathingNetwork.Vertex(new Vector3(3, 0, 10), false));
         Console.WriteLine("partial path: " + partial.Status + ", closest unreachable " + partial.ClosestUnreachablePosition + ", gap " + partial.ClosestPossibleDistance);
+
+        // Time and scripts: the managers, a timer whose finished event logs, and a scheduled global script.
+        Add<GameState>();
+        Add<WorldTime>();
+        Add<SceneLoadManager>();
+        Add<UIDebug>();
+        Add<TimeBasedScriptingManager>();
+        List<ZoneGameData> zones = GameDataFile.Data.Zones;
+        SceneLoadManager.Instance.LoadMap(zones[0].Maps[0]);
+        GameObject timerObject = Add<ScriptEvent>().gameObject;
+        Set(timerObject.GetComponent<ScriptEvent>(), "m_scripts", new Dictionary<ScriptEvent.ScriptEvents, List<ScriptCallData>>
+        {
+            { ScriptEvent.ScriptEvents.OnTimerFinished, new List<ScriptCallData> { new ScriptCallData { Function = "UnityEngine.Debug.Log", Parameters = { "The timer rang." } } } },
+        });
+        Timer timer = timerObject.AddComponent<Timer>();
+        timer.SetDelay(3.0f);
+        timer.StartTimer();
+        Guid tide = GameDataFile.Data.GlobalScripts[0].ID;
+        TimeBasedScriptingManager.Instance.Add(tide, new GameTimeInterval(5.0), false);
+        TimeBasedScriptingManager.Instance.Add(tide, new GameTimeInterval(60.0), true);
+        TimeBasedScriptingManager.ShowDebug = true;
+        for (int frame = 1; frame <= 6; ++frame)
+        {
+            Time.deltaTime = 1.0f;
+            s_scene.ForEach(gameObject => gameObject.SendMessage("Update"));
+            Console.WriteLine("t=" + WorldTime.Instance.CurrentTime.TotalSeconds + " " + UIDebug.Instance.GetText("TimeBasedScriptingManager").Replace("\n", " | "));
+        }
+        SceneLoadManager.Instance.LoadMap(zones[1].Maps[0]);
+        StringBuilder pending = new StringBuilder();
+        TimeBasedScriptingManager.Instance.SaveJson(pending);
+        Console.WriteLine("after loading " + SceneLoadManager.Instance.GetActiveSceneType().DebugName + ": " + pending);
     }
 }

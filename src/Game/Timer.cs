@@ -145,14 +145,14 @@ namespace Game
                 Delay -= deltaTime;
                 if (Delay <= 0.0f)
                 {
+                    // Stopped before the event runs, so a script that calls StartTimer from the
+                    // event keeps the timer running.
+                    m_running = false;
                     ScriptEvent scriptEvent = GetComponent<ScriptEvent>();
                     if (scriptEvent != null)
                     {
                         scriptEvent.ExecuteScript(ScriptEvent.ScriptEvents.OnTimerFinished);
                     }
-                    // Stopped after the event runs, so a script that calls StartTimer from the
-                    // event is overridden unless it also resets the delay.
-                    m_running = false;
                 }
             }
         }

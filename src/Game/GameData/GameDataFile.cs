@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using OEIFormats.GlobalScripts;
+
+namespace Game.GameData
+{
+    /// <summary>
+    /// The game data, read once from GameData.json beside the game's assembly.
+    /// </summary>
+    public class GameDataFile
+    {
+        private static GameDataFile s_data;
+
+        public List<ZoneGameData> Zones = new List<ZoneGameData>();
+        public List<GlobalScriptData> GlobalScripts = new List<GlobalScriptData>();
+
+        public static GameDataFile Data
+        {
+            get
+            {
+                if (s_data == null)
+                {
+                    string path = Path.Combine(Path.GetDirectoryName(typeof(GameDataFile).Assembly.Location), "GameData.json");
+                    s_data = JsonConvert.DeserializeObject<GameDataFile>(File.ReadAllText(path));
+                }
+                return s_data;
+            }
+        }
+    }
+}
