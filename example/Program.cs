@@ -26,6 +26,34 @@ public static class Program
         return gameObject.AddComponent<T>();
     }
 
+    // A character as its prefab would hold it, with its stats data from the game data file.
+    private static CharacterStats Character(string data, bool partyMember)
+    {
+        GameObject gameObject = new GameObject(data);
+        s_scene.Add(gameObject);
+        gameObject.SetActive(false);
+        gameObject.AddComponent<Health>();
+        gameObject.AddComponent<Mover>();
+        gameObject.AddComponent<AIController>();
+        if (partyMember)
+        {
+            gameObject.AddComponent<PartyMember>();
+        }
+        CharacterStats stats = gameObject.AddComponent<CharacterStats>();
+        Set(stats, "m_characterStatsData", GameDataFile.Data.Characters.Find(character => character.DebugName == data));
+        gameObject.SetActive(true);
+        gameObject.SendMessage("Start");
+        gameObject.GetComponent<Health>().CurrentHealth = stats.GetMaxHealth();
+        return stats;
+    }
+
+    private static void Print(CharacterStats stats)
+    {
+        Console.WriteLine(stats.name + " (" + stats.CharacterClassTitle + "): max health " + stats.GetMaxHealth() + ", armor bonus " + stats.DifficultyArmorBonus
+            + ", empower " + stats.EmpowerPoints.ToStringObfuscate() + ", regen " + stats.HealthRegenerationRate + ", chant radius " + stats.GetChantRadius().ToString("0.00")
+            + ", recovery " + stats.RecoveryTimer + ", recovery paused " + stats.GetPauseRecoveryTimer());
+    }
+
     private static OffMeshLink Link(string name, Vector3 start, Vector3 end)
     {
         OffMeshLink link = new GameObject(name).AddComponent<OffMeshLink>();
@@ -93,5 +121,25 @@ public static class Program
         StringBuilder pending = new StringBuilder();
         TimeBasedScriptingManager.Instance.SaveJson(pending);
         Console.WriteLine("after loading " + SceneLoadManager.Instance.GetActiveSceneType().DebugName + ": " + pending);
+
+        // Characters: an enemy and a party character, before and after a status effect and a turn.
+        GameState.Instance.Difficulty = GameDifficulty.Hard;
+        CharacterStats enemy = Character("Bandit", false);
+        CharacterStats companion = Character("Companion", true);
+        enemy.RecoveryTimer = 4.0f;
+        companion.RecoveryTimer = 4.0f;
+        Print(enemy);
+        Print(companion);
+        foreach (StatusEffectType type in new[] { StatusEffectType.MaxHealthMultiplier, StatusEffectType.Stunned })
+        {
+            StatusEffectGameData effect = new StatusEffectGameData { ID = Guid.NewGuid(), DebugName = type.ToString(), StatusEffectType = type, Value = 1.5f };
+            enemy.StatusEffectManager.ApplyStatusEffect(new StatusEffectInstance(effect));
+        }
+        TacticalModeManager.IsTacticalModeEnabled = true;
+        TacticalModeManager.BeginTurn(enemy);
+        TacticalModeManager.BeginTurn(companion);
+        Console.WriteLine("after a stun and a health multiplier on the enemy, and a turn each:");
+        Print(enemy);
+        Print(companion);
     }
 }

@@ -44,11 +44,14 @@ namespace UnityEngine
             else
             {
                 Component component = (Component)obj;
-                if (component.gameObject.activeInHierarchy)
+                if (component.m_awake)
                 {
-                    GameObject.Invoke(component, "OnDisable");
+                    if (component.gameObject.activeInHierarchy)
+                    {
+                        GameObject.Invoke(component, "OnDisable");
+                    }
+                    GameObject.Invoke(component, "OnDestroy");
                 }
-                GameObject.Invoke(component, "OnDestroy");
                 component.gameObject.Components.Remove(component);
             }
             obj.m_destroyed = true;
@@ -57,6 +60,8 @@ namespace UnityEngine
 
     public class Component : Object
     {
+        internal bool m_awake;
+
         public GameObject gameObject { get; internal set; }
 
         public Transform transform
@@ -112,10 +117,9 @@ namespace UnityEngine
             T component = new T();
             component.gameObject = this;
             Components.Add(component);
-            Invoke(component, "Awake");
             if (activeInHierarchy)
             {
-                Invoke(component, "OnEnable");
+                Wake(component);
             }
             return component;
         }
@@ -141,7 +145,14 @@ namespace UnityEngine
             m_active = value;
             foreach (Component component in Components.ToArray())
             {
-                Invoke(component, value ? "OnEnable" : "OnDisable");
+                if (!value)
+                {
+                    Invoke(component, "OnDisable");
+                }
+                else
+                {
+                    Wake(component);
+                }
             }
         }
 
@@ -151,6 +162,17 @@ namespace UnityEngine
             {
                 Invoke(component, methodName);
             }
+        }
+
+        // As the engine does, a component of an inactive object wakes only when the object is activated.
+        private static void Wake(Component component)
+        {
+            if (!component.m_awake)
+            {
+                component.m_awake = true;
+                Invoke(component, "Awake");
+            }
+            Invoke(component, "OnEnable");
         }
 
         internal static void Invoke(Component component, string methodName)

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
+using Game;
+using Game.GameData;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +25,32 @@ namespace Tests
             return gameObject.AddComponent<T>();
         }
 
+        /// <summary>
+        /// A character as its prefab would hold it, made from the stats data of that name, then started.
+        /// </summary>
+        public static CharacterStats Character(string data, bool partyMember, Action<CharacterStats> setup = null)
+        {
+            GameObject gameObject = new GameObject(data);
+            s_objects.Add(gameObject);
+            gameObject.SetActive(false);
+            gameObject.AddComponent<Game.Health>();
+            gameObject.AddComponent<Game.Mover>();
+            gameObject.AddComponent<Game.AIController>();
+            if (partyMember)
+            {
+                gameObject.AddComponent<Game.PartyMember>();
+            }
+            CharacterStats stats = gameObject.AddComponent<CharacterStats>();
+            Set(stats, "m_characterStatsData", GameDataFile.Data.Characters.Find(character => character.DebugName == data));
+            if (setup != null)
+            {
+                setup(stats);
+            }
+            gameObject.SetActive(true);
+            gameObject.SendMessage("Start");
+            return stats;
+        }
+
         public static void Set(object target, string field, object value)
         {
             target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
@@ -40,7 +69,7 @@ namespace Tests
         {
             foreach (GameObject gameObject in s_objects)
             {
-                Object.Destroy(gameObject);
+                UnityEngine.Object.Destroy(gameObject);
             }
             s_objects.Clear();
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Game.GameData;
 
 namespace Game
 {
@@ -9,13 +10,24 @@ namespace Game
     }
 
     /// <summary>
-    /// Passes effect time on to what subscribed to it: in real time, every frame's time.
+    /// Passes effect time on to what subscribed to it: in real time, every frame's time. In tactical
+    /// (turn-based) mode time moves by rounds instead, as each character's turn starts.
     /// </summary>
     public static class TacticalModeManager
     {
         private static readonly List<Action<TimeType, float>> s_timeElapsedHandlers = new List<Action<TimeType, float>>();
 
         public static bool IsTacticalModeEnabled { get; set; }
+
+        public static float EffectTimePerRound
+        {
+            get { return GlobalGameSettingsGameData.Instance.EffectTimePerRound; }
+        }
+
+        public static void BeginTurn(CharacterStats character)
+        {
+            character.OnTurnStarted();
+        }
 
         public static void SubscribeTimeElapsed(object owner, Action<TimeType, float> handler)
         {

@@ -13,5 +13,18 @@ namespace Onyx
             float z = a.z - b.z;
             return Mathf.Sqrt(x * x + z * z);
         }
+
+        /// <summary>
+        /// A multiplier as an additive offset: 0.8 gives -0.2.
+        /// </summary>
+        public static float MultiplierToValue(float multiplier)
+        {
+            return multiplier - 1.0f;
+        }
+
+        public static float ValueToMultiplier(float value)
+        {
+            return value + 1.0f;
+        }
     }
 }

@@ -14,6 +14,18 @@ namespace Game.GameData
         {
             return data == null || data.ID == Guid.Empty;
         }
+
+        // Game data objects are the same object when their IDs match, wherever they were read.
+        public override bool Equals(object obj)
+        {
+            DataObject other = obj as DataObject;
+            return other != null && other.GetType() == GetType() && other.ID == ID;
+        }
+
+        public override int GetHashCode()
+        {
+            return ID.GetHashCode();
+        }
     }
 
     public class MapGameData : DataObject

@@ -14,6 +14,16 @@ namespace Game.GameData
 
         public List<ZoneGameData> Zones = new List<ZoneGameData>();
         public List<GlobalScriptData> GlobalScripts = new List<GlobalScriptData>();
+        public GlobalGameSettingsGameData GlobalGameSettings;
+        public GlobalReferencesGameData GlobalReferences;
+        public AbilitySettingsGameData AbilitySettings;
+        public CharacterProgressionGameData CharacterProgression;
+        public StealthSettingsGameData StealthSettings;
+        public List<CharacterClassGameData> Classes = new List<CharacterClassGameData>();
+        public List<AttributeGameData> Attributes = new List<AttributeGameData>();
+        public List<SkillGameData> Skills = new List<SkillGameData>();
+        public List<CharacterStatsGameData> Characters = new List<CharacterStatsGameData>();
+        public Dictionary<StringTableType, Dictionary<int, StringTableEntry>> StringTables = new Dictionary<StringTableType, Dictionary<int, StringTableEntry>>();
 
         public static GameDataFile Data
         {
