@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text;
 using Game;
 using Game.GameData;
+using Game.UI;
 using OEIFormats.FlowCharts;
 using UnityEngine;
 using UnityEngine.AI;
@@ -49,7 +50,7 @@ public static class Program
 
     private static void Print(CharacterStats stats)
     {
-        Console.WriteLine(stats.name + " (" + stats.CharacterClassTitle + "): max health " + stats.GetMaxHealth() + ", armor bonus " + stats.DifficultyArmorBonus
+        Console.WriteLine(stats.name + " (" + stats.CharacterClassTitle + "): max health " + stats.GetMaxHealth().ToString("0.##") + ", armor bonus " + stats.DifficultyArmorBonus
             + ", empower " + stats.EmpowerPoints.ToStringObfuscate() + ", regen " + stats.HealthRegenerationRate + ", chant radius " + stats.GetChantRadius().ToString("0.00")
             + ", recovery " + stats.RecoveryTimer + ", recovery paused " + stats.GetPauseRecoveryTimer());
     }
@@ -141,5 +142,39 @@ public static class Program
         Console.WriteLine("after a stun and a health multiplier on the enemy, and a turn each:");
         Print(enemy);
         Print(companion);
+
+        // The ability bar for the party character: a selector over the bar and one button set.
+        GameObject hud = new GameObject("hud");
+        s_scene.Add(hud);
+        UIParentSelector<CharacterStats> selector = hud.AddComponent<UIParentSelector<CharacterStats>>();
+        GameObject bar = new GameObject("bar");
+        bar.transform.SetParent(hud.transform);
+        bar.AddComponent<UIAbilityBar>();
+        bar.AddComponent<UIAtlasManager>();
+        bar.AddComponent<PartyManager>();
+        GameObject setObject = new GameObject("set");
+        setObject.transform.SetParent(hud.transform);
+        UIAbilityBarButtonSet set = setObject.AddComponent<UIAbilityBarButtonSet>();
+        set.ParentObject = setObject;
+        Set(companion, "m_level", 3);
+        companion.gameObject.AddComponent<Equipment>().EquipWeaponSet(0, new Equippable { Icon = "greatsword", PermittedEquipmentSlot = PermittedEquipmentSlot.BothPrimaryAndSecondary }, null);
+        selector.SelectedObject = companion;
+        TacticalModeManager.IsTacticalModeEnabled = false;
+        set.AddMiscButtons(false);
+        set.AddWeaponSetButtons(0);
+        set.AddModalGroupPopoutButtons();
+        set.AddAllSpellLevelPopoutButtons();
+        Time.deltaTime = 0.1f;
+        Array.ForEach(UnityEngine.Object.FindObjectsOfType<GameObject>(), gameObject => gameObject.SendMessage("Update"));
+        for (int i = 0; set.GetButtonByIndex(i) != null; ++i)
+        {
+            UIAbilityBarButton button = set.GetButtonByIndex(i);
+            string counters = "";
+            if (button is UIAbilityBarButtonSubmenuSpells spells)
+            {
+                Array.ForEach(spells.Labels, label => counters += label.gameObject.activeSelf ? " " + label.text + " " + label.color : "");
+            }
+            Console.WriteLine("button " + i + ": " + button.Action + ", icon " + button.Icon.spriteName + " alpha " + button.Icon.alpha + ", label '" + button.CountLabel.text + "'" + (button.IsRadio ? ", radio" : "") + counters);
+        }
     }
 }

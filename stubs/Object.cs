@@ -22,6 +22,21 @@ namespace UnityEngine
             return !ReferenceEquals(exists, null) && !exists.m_destroyed;
         }
 
+        // The live objects of type T on active game objects, the game objects included.
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            List<T> found = new List<T>();
+            foreach (GameObject gameObject in GameObject.All.FindAll(candidate => candidate.activeInHierarchy))
+            {
+                if (gameObject is T match)
+                {
+                    found.Add(match);
+                }
+                found.AddRange(gameObject.Components.FindAll(component => component is T).ConvertAll(component => (T)(Object)component));
+            }
+            return found.ToArray();
+        }
+
         public static void Destroy(Object obj)
         {
             if (!obj)
@@ -40,6 +55,7 @@ namespace UnityEngine
                     Destroy(component);
                 }
                 gameObject.transform.SetParent(null);
+                GameObject.All.Remove(gameObject);
             }
             else
             {
@@ -79,6 +95,38 @@ namespace UnityEngine
         {
             return gameObject.GetComponent<T>();
         }
+
+        // This object's component, else the nearest parent's.
+        public T GetComponentInParent<T>()
+        {
+            for (Transform current = transform; current != null; current = current.parent)
+            {
+                T found = current.gameObject.GetComponent<T>();
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return default(T);
+        }
+
+        // The components of this object and of all its children, active or not.
+        public List<T> GetComponentsInChildren<T>()
+        {
+            List<T> found = new List<T>();
+            foreach (Component component in gameObject.Components)
+            {
+                if (component is T match)
+                {
+                    found.Add(match);
+                }
+            }
+            foreach (Transform child in transform.Children)
+            {
+                found.AddRange(child.GetComponentsInChildren<T>());
+            }
+            return found;
+        }
     }
 
     public class Behaviour : Component
@@ -91,6 +139,7 @@ namespace UnityEngine
 
     public class GameObject : Object
     {
+        internal static readonly List<GameObject> All = new List<GameObject>();
         internal readonly List<Component> Components = new List<Component>();
         private bool m_active = true;
 
@@ -98,6 +147,7 @@ namespace UnityEngine
         {
             this.name = name;
             transform = new Transform { gameObject = this };
+            All.Add(this);
         }
 
         public Transform transform { get; private set; }
@@ -156,8 +206,13 @@ namespace UnityEngine
             }
         }
 
+        // As the engine does, an inactive object gets no message.
         public void SendMessage(string methodName)
         {
+            if (!activeInHierarchy)
+            {
+                return;
+            }
             foreach (Component component in Components.ToArray())
             {
                 Invoke(component, methodName);

@@ -234,7 +234,7 @@ namespace Tests
 
             CharacterStats companion = Scene.Character("Companion", true, stats => stats.gameObject.AddComponent<Destructible>());
             Assert.Equal("Missile", companion.AbilityList[0].GenericAbilityData.DebugName);
-            Assert.Equal(1, companion.AbilityList.Count);
+            Assert.Equal(5, companion.AbilityList.Count);
             Assert.Null(companion.GetComponent<AnimationAudioPlayer>());
 
             companion.EmpowerPoints = 0;

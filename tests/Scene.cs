@@ -59,7 +59,7 @@ namespace Tests
         public static void Frame(float deltaTime)
         {
             Time.deltaTime = deltaTime;
-            foreach (GameObject gameObject in s_objects.ToArray())
+            foreach (GameObject gameObject in UnityEngine.Object.FindObjectsOfType<GameObject>())
             {
                 gameObject.SendMessage("Update");
             }

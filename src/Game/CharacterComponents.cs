@@ -97,6 +97,34 @@ namespace Game
 
     public class Equipment : MonoBehaviour
     {
+        private readonly EquipmentSet m_currentItems = new EquipmentSet();
+        private readonly System.Collections.Generic.List<WeaponSet> m_weaponSets = new System.Collections.Generic.List<WeaponSet>();
+
         public event Action OnEquipmentChanged;
+
+        public EquipmentSet CurrentItems
+        {
+            get { return m_currentItems; }
+        }
+
+        // The weapon set at that index, or null.
+        public WeaponSet GetWeaponSet(int index)
+        {
+            return index >= 0 && index < m_weaponSets.Count ? m_weaponSets[index] : null;
+        }
+
+        public void EquipWeaponSet(int index, Equippable primary, Equippable secondary)
+        {
+            while (m_weaponSets.Count <= index)
+            {
+                m_weaponSets.Add(new WeaponSet());
+            }
+            m_weaponSets[index].PrimaryWeapon = primary;
+            m_weaponSets[index].SecondaryWeapon = secondary;
+            if (OnEquipmentChanged != null)
+            {
+                OnEquipmentChanged();
+            }
+        }
     }
 }

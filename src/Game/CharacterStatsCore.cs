@@ -157,6 +157,49 @@ namespace Game
             get { return GetComponent<AbilityList>(); }
         }
 
+        // The character's classes, in class order.
+        public IEnumerable<CharacterClassGameData> GetClasses()
+        {
+            foreach (CharacterClassGameData characterClass in CustomGameDataLookup.GetAllClasses())
+            {
+                if (HasClass(characterClass))
+                {
+                    yield return characterClass;
+                }
+            }
+        }
+
+        public bool HasClass(CharacterClassGameData characterClass)
+        {
+            CharacterClassLevelData levelData;
+            return m_allClassLevelData.TryGetValue(characterClass, out levelData) && levelData.Level > 0;
+        }
+
+        public OnyxInt GetAccruedResource(CharacterClassGameData characterClass)
+        {
+            return HasClass(characterClass) ? m_allClassLevelData[characterClass].AccruedResource : 0;
+        }
+
+        /// <summary>
+        /// Every spell level up to the character's maximum gets the class's casts.
+        /// </summary>
+        public OnyxInt GetSpellCastsRemaining(CharacterClassGameData characterClass, int spellLevel)
+        {
+            return HasClass(characterClass) && spellLevel <= SpellMax.GetMaxSpellLevel(this) ? characterClass.SpellCastsPerLevel : 0;
+        }
+
+        // The switched-on modal ability of the group, or null.
+        public GenericAbility GetActiveModal(ModalGroupGameData modalGroup)
+        {
+            return AbilityList ? AbilityList.Abilities.Find(ability => ability.GenericAbilityData.IsModal && ability.GenericAbilityData.ModalGroup.Equals(modalGroup) && ability.IsActivated) : null;
+        }
+
+        // A character's portrait is not part of these scripts.
+        public Game.UI.SpriteKey GetSpriteIcon()
+        {
+            return Game.UI.SpriteKey.Empty;
+        }
+
         public int CalculateAttribute(AttributeType attribute, StatBreakdown breakdown)
         {
             int value;

@@ -78,5 +78,8 @@ namespace Game
         public CharacterClassGameData CharacterClass { get; private set; }
 
         public int Level { get; set; }
+
+        // What the class has accrued so far (a class with an accrued resource).
+        public int AccruedResource { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using Game.UI;
+
 namespace Game
 {
     public enum AttributeType
@@ -51,8 +53,32 @@ namespace Game
         DisableSpellcasting
     }
 
+    public enum PartyMemberType
+    {
+        None,
+        Primary,
+        Summon
+    }
+
+    public enum AutoAttackState
+    {
+        Off,
+        Defensive,
+        Aggressive
+    }
+
+    public enum PermittedEquipmentSlot
+    {
+        Primary,
+        BothPrimaryAndSecondary
+    }
+
+    /// <summary>
+    /// Something that an ability bar button can show: it supplies the icon.
+    /// </summary>
     public interface IIcon
     {
+        SpriteKey GetSpriteIcon();
     }
 
     public interface IDisplayName

@@ -16,6 +16,11 @@ namespace Game
             get { return s_globalScriptDataManager; }
         }
 
+        public static void DestroyGameObject(GameObject obj)
+        {
+            UnityEngine.Object.Destroy(obj);
+        }
+
         public static T GetOrAddComponent<T>(GameObject obj) where T : Component, new()
         {
             T component = obj.GetComponent<T>();

@@ -71,8 +71,53 @@ namespace Game.GameData
     {
     }
 
+    public enum CooldownType
+    {
+        None,
+        Cooldown,
+        ClassPowerPool,
+        ClassAccruedResource
+    }
+
     public class GenericAbilityGameData : DataObject
     {
+        public bool IsModal;
+        public bool IsPassive;
+        public bool IsSpell;
+        public bool HideFromUI;
+        public bool TriggeredAutomatically;
+        public ModalGroupGameData ModalGroup = ModalGroupGameData.Empty;
+        public CooldownType UsageType;
+        public CharacterClassGameData Class;
+        public int Level;
+        public string Icon;
+
+        public bool IsAccruedResourceUsageType
+        {
+            get { return UsageType == CooldownType.ClassAccruedResource; }
+        }
+    }
+
+    public class ModalGroupGameData : DataObject
+    {
+        private static readonly ModalGroupGameData s_empty = new ModalGroupGameData();
+
+        public static ModalGroupGameData Empty
+        {
+            get { return s_empty; }
+        }
+    }
+
+    public struct GameDataColor
+    {
+        public float R;
+        public float G;
+        public float B;
+
+        public Color Color()
+        {
+            return new Color(R, G, B);
+        }
     }
 
     public class CharacterClassGameData : DataObject
@@ -85,6 +130,15 @@ namespace Game.GameData
         }
 
         public int TitleStringID;
+        public bool IsSpellcaster;
+        public bool HasAccruedResource;
+        public int SpellCastsPerLevel;
+        public GameDataColor LightColor;
+
+        public Game.UI.SpriteKey GetTabNuggetIcon()
+        {
+            return new Game.UI.SpriteKey(Game.UI.UIAtlasManager.Instance.ActionBar, "tab_nugget_" + DebugName);
+        }
     }
 
     public static class DataReference
@@ -108,6 +162,11 @@ namespace Game.GameData
         public static IEnumerable<CharacterClassGameData> GetAllClasses()
         {
             return GameDataFile.Data.Classes;
+        }
+
+        public static IEnumerable<ModalGroupGameData> GetAllModalGroups()
+        {
+            return GameDataFile.Data.ModalGroups;
         }
 
         public static AttributeGameData GetAttributeGameDataObject(AttributeType attribute)

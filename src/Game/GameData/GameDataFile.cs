@@ -20,6 +20,7 @@ namespace Game.GameData
         public CharacterProgressionGameData CharacterProgression;
         public StealthSettingsGameData StealthSettings;
         public List<CharacterClassGameData> Classes = new List<CharacterClassGameData>();
+        public List<ModalGroupGameData> ModalGroups = new List<ModalGroupGameData>();
         public List<AttributeGameData> Attributes = new List<AttributeGameData>();
         public List<SkillGameData> Skills = new List<SkillGameData>();
         public List<CharacterStatsGameData> Characters = new List<CharacterStatsGameData>();
@@ -32,7 +33,8 @@ namespace Game.GameData
                 if (s_data == null)
                 {
                     string path = Path.Combine(Path.GetDirectoryName(typeof(GameDataFile).Assembly.Location), "GameData.json");
-                    s_data = JsonConvert.DeserializeObject<GameDataFile>(File.ReadAllText(path));
+                    // Replace, so that a value read from the file never overwrites a shared default such as an Empty placeholder.
+                    s_data = JsonConvert.DeserializeObject<GameDataFile>(File.ReadAllText(path), new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
                 }
                 return s_data;
             }

@@ -83,6 +83,7 @@ namespace Game.GameData
         public AfflictionGameData FlankedAffliction;
         public KeywordGameData InvisibleKeyword;
         public BloodGameData KithBlood;
+        public GenericAbilityGameData SecondWindAbility;
         public List<GenericAbilityGameData> GlobalAbilities = new List<GenericAbilityGameData>();
     }
 

@@ -411,9 +411,7 @@ namespace Game.UI
 
 			if (backgroundOnly)
 			{
-				// This indexes m_buttons directly, so it only dims the second weapon button when
-				// this set held no buttons beforehand.
-				m_buttons[1].SetAlpha(0.35f);
+				button1.SetAlpha(0.35f);
 			}
 		}
 
