@@ -2,6 +2,7 @@
 // only the members that the game's scripts call, with the engine behaviours that they rely on.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -110,22 +111,19 @@ namespace UnityEngine
             return default(T);
         }
 
-        // The components of this object and of all its children, active or not.
-        public List<T> GetComponentsInChildren<T>()
+        // The components of this object and of its children, on active objects only.
+        public T[] GetComponentsInChildren<T>()
         {
             List<T> found = new List<T>();
-            foreach (Component component in gameObject.Components)
+            if (gameObject.activeInHierarchy)
             {
-                if (component is T match)
+                found.AddRange(gameObject.Components.OfType<T>());
+                foreach (Transform child in transform.Children)
                 {
-                    found.Add(match);
+                    found.AddRange(child.GetComponentsInChildren<T>());
                 }
             }
-            foreach (Transform child in transform.Children)
-            {
-                found.AddRange(child.GetComponentsInChildren<T>());
-            }
-            return found;
+            return found.ToArray();
         }
     }
 

@@ -6,18 +6,17 @@ using System.Text;
 namespace Game
 {
     /// <summary>
-    /// A length of game time, in seconds; it may be negative.
+    /// A value of game time in seconds, with its own versioned persistence.
     /// </summary>
-    public class GameTimeInterval
+    public abstract class GameTimeValue
     {
         public const int SaveVersion = 1;
 
-        public GameTimeInterval()
-        {
-        }
+        private readonly string m_jsonName;
 
-        public GameTimeInterval(double totalSeconds)
+        protected GameTimeValue(string jsonName, double totalSeconds)
         {
+            m_jsonName = jsonName;
             TotalSeconds = totalSeconds;
         }
 
@@ -36,16 +35,30 @@ namespace Game
 
         public void SaveJson(StringBuilder writer)
         {
-            writer.Append("\"IntervalSeconds\":").Append(TotalSeconds.ToString("R", CultureInfo.InvariantCulture));
+            writer.Append('"').Append(m_jsonName).Append("\":").Append(TotalSeconds.ToString("R", CultureInfo.InvariantCulture));
         }
 
         public void Load(BinaryReader reader, int version)
         {
             if (version != SaveVersion)
             {
-                throw new Exception("Invalid version number " + version + " passed into GameTimeInterval.");
+                throw new Exception("Invalid version number " + version + " passed into " + GetType().Name + ".");
             }
             TotalSeconds = reader.ReadDouble();
+        }
+    }
+
+    /// <summary>
+    /// A length of game time; it may be negative.
+    /// </summary>
+    public class GameTimeInterval : GameTimeValue
+    {
+        public GameTimeInterval() : this(0.0)
+        {
+        }
+
+        public GameTimeInterval(double totalSeconds) : base("IntervalSeconds", totalSeconds)
+        {
         }
 
         public override string ToString()
@@ -57,44 +70,14 @@ namespace Game
     /// <summary>
     /// A point in game time: the seconds of game time since the game began.
     /// </summary>
-    public class GameDateTime
+    public class GameDateTime : GameTimeValue
     {
-        public const int SaveVersion = 1;
-
-        public GameDateTime()
+        public GameDateTime() : this(0.0)
         {
         }
 
-        public GameDateTime(double totalSeconds)
+        public GameDateTime(double totalSeconds) : base("DateTimeSeconds", totalSeconds)
         {
-            TotalSeconds = totalSeconds;
-        }
-
-        public double TotalSeconds { get; private set; }
-
-        public int GetSaveVersion() { return SaveVersion; }
-
-        public void PreSave()
-        {
-        }
-
-        public void Save(BinaryWriter writer)
-        {
-            writer.Write(TotalSeconds);
-        }
-
-        public void SaveJson(StringBuilder writer)
-        {
-            writer.Append("\"DateTimeSeconds\":").Append(TotalSeconds.ToString("R", CultureInfo.InvariantCulture));
-        }
-
-        public void Load(BinaryReader reader, int version)
-        {
-            if (version != SaveVersion)
-            {
-                throw new Exception("Invalid version number " + version + " passed into GameDateTime.");
-            }
-            TotalSeconds = reader.ReadDouble();
         }
     }
 }
