@@ -47,13 +47,14 @@ namespace UnityEngine
             GameObject gameObject = obj as GameObject;
             if (gameObject != null)
             {
-                foreach (Transform child in gameObject.transform.Children.ToArray())
-                {
-                    Destroy(child.gameObject);
-                }
+                // The object's own components go first, so that they can still move children away.
                 foreach (Component component in gameObject.Components.ToArray())
                 {
                     Destroy(component);
+                }
+                foreach (Transform child in gameObject.transform.Children.ToArray())
+                {
+                    Destroy(child.gameObject);
                 }
                 gameObject.transform.SetParent(null);
                 GameObject.All.Remove(gameObject);

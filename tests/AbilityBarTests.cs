@@ -176,10 +176,16 @@ namespace Tests
             Assert.Equal(1, m_set.GetButtonIndex(m_set.GetButtonByIndex(1)));
             Assert.Null(m_set.GetButtonByIndex(2));
 
-            UIAbilityBarButton button = m_set.GetButtonByIndex(0);
-            UnityEngine.Object.Destroy(UIAbilityBar.Instance.gameObject);
+            // Destroying a set hands its buttons back to the bar; with the bar gone they are destroyed.
+            UIAbilityBarButton pooled = m_set.GetButtonByIndex(0);
             UnityEngine.Object.Destroy(m_set.gameObject);
-            Assert.False(button);
+            Assert.True(pooled);
+            UIAbilityBarButtonSet other = Scene.Add<UIAbilityBarButtonSet>("other");
+            other.ParentObject = other.gameObject;
+            other.AddEmpowerButton();
+            UnityEngine.Object.Destroy(UIAbilityBar.Instance.gameObject);
+            UnityEngine.Object.Destroy(other.gameObject);
+            Assert.False(pooled);
         }
 
         [Fact]

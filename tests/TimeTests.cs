@@ -10,7 +10,8 @@ using Xunit;
 
 namespace Tests
 {
-    public class TimeTests : IDisposable
+    // The script functions that the tests' script calls name.
+    public static class TimerScripts
     {
         public static int Rings;
         public static Timer Restarted;
@@ -25,10 +26,18 @@ namespace Tests
             Restarted.SetDelay(1.0f);
             Restarted.StartTimer();
         }
+    }
+
+    public class TimeTests : IDisposable
+    {
+        private static int Rings
+        {
+            get { return TimerScripts.Rings; }
+        }
 
         public TimeTests()
         {
-            Rings = 0;
+            TimerScripts.Rings = 0;
             Scene.Add<GameState>("game state");
             Scene.Add<WorldTime>("world time");
         }
@@ -73,7 +82,7 @@ namespace Tests
         [Fact]
         public void TimerRunsItsFinishedScriptsOnceAtZero()
         {
-            TimerRunning(Call("Tests.TimeTests.Ring", "1"));
+            TimerRunning(Call("Tests.TimerScripts.Ring", "1"));
             Scene.Frame(1.5f);
             Assert.Equal(0, Rings);
             Scene.Frame(0.5f);
@@ -85,7 +94,7 @@ namespace Tests
         [Fact]
         public void TimerRestartedFromItsFinishedEventKeepsRunning()
         {
-            Restarted = TimerRunning(Call("Tests.TimeTests.Restart"), Call("Tests.TimeTests.Ring", "1"));
+            TimerScripts.Restarted = TimerRunning(Call("Tests.TimerScripts.Restart"), Call("Tests.TimerScripts.Ring", "1"));
             Scene.Frame(2.0f);
             Scene.Frame(1.0f);
             Assert.Equal(2, Rings);
@@ -94,7 +103,7 @@ namespace Tests
         [Fact]
         public void TimerDoesNotCountWhenStoppedOrWhileLoading()
         {
-            Timer timer = TimerRunning(Call("Tests.TimeTests.Ring", "1"));
+            Timer timer = TimerRunning(Call("Tests.TimerScripts.Ring", "1"));
             GameState.IsLoading = true;
             Scene.Frame(3.0f);
             GameState.IsLoading = false;
@@ -139,8 +148,8 @@ namespace Tests
         public void ManagerRunsEachDueScriptOnceEvenPastAFailingCall()
         {
             TimeBasedScriptingManager manager = Scene.Add<TimeBasedScriptingManager>("scripts");
-            manager.Add(Script(Call("Tests.NoSuchType.Call"), Call("Tests.TimeTests.Ring", "1")), new GameTimeInterval(2), false);
-            manager.Add(Script(Call("Tests.TimeTests.Ring", "10")), new GameTimeInterval(3), false);
+            manager.Add(Script(Call("Tests.NoSuchType.Call"), Call("Tests.TimerScripts.Ring", "1")), new GameTimeInterval(2), false);
+            manager.Add(Script(Call("Tests.TimerScripts.Ring", "10")), new GameTimeInterval(3), false);
             Scene.Frame(1.5f);
             Assert.Equal(0, Rings);
             Scene.Frame(0.5f);
@@ -157,7 +166,7 @@ namespace Tests
             SceneLoadManager scenes = Scene.Add<SceneLoadManager>("scenes");
             scenes.LoadMap(zones[0].Maps[0]);
             TimeBasedScriptingManager manager = Scene.Add<TimeBasedScriptingManager>("scripts");
-            Guid script = Script(Call("Tests.TimeTests.Ring", "1"));
+            Guid script = Script(Call("Tests.TimerScripts.Ring", "1"));
             manager.Add(script, new GameTimeInterval(1), true);
             manager.Add(script, new GameTimeInterval(1), false);
             manager.Add(script, new GameTimeInterval(1), true);
