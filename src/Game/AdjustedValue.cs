@@ -73,13 +73,20 @@ namespace Game
 
         public static float AddMultiplicativeBonus(StatBreakdown breakdown, float multiplier, AttributeGameData source)
         {
-            AddEntry(breakdown, "x " + source.DebugName, multiplier);
+            if (breakdown != null)
+            {
+                AddEntry(breakdown, "x " + source.DebugName, multiplier);
+            }
             return multiplier;
         }
 
         public static float AddMultiplicativePostAddBonus(StatBreakdown breakdown, float multiplier, StringTableType table, int stringId)
         {
-            AddEntry(breakdown, "x " + StringTableManager.GetText(table, stringId, Gender.Male), multiplier);
+            // The label is looked up only when a breakdown records it.
+            if (breakdown != null)
+            {
+                AddEntry(breakdown, "x " + StringTableManager.GetText(table, stringId, Gender.Male), multiplier);
+            }
             return multiplier;
         }
     }

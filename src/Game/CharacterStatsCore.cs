@@ -246,16 +246,18 @@ namespace Game
                     m_classTitleStringID = m_allClassLevelData[characterClass].CharacterClass.TitleStringID;
                 }
             }
-            foreach (GenericAbilityGameData ability in CharacterStatsData.StartingAbilities)
-            {
-                ResourceManager.GetOrAddComponent<AbilityList>(gameObject).Add(new GenericAbility(ability));
-                m_hasStartingAbilities = true;
-            }
+            m_hasStartingAbilities = CharacterStatsData.StartingAbilities.Count > 0;
+            AddAbilities(CharacterStatsData.StartingAbilities);
         }
 
         private void AddGlobalAbilities()
         {
-            foreach (GenericAbilityGameData ability in GlobalReferencesGameData.Instance.GlobalAbilities)
+            AddAbilities(GlobalReferencesGameData.Instance.GlobalAbilities);
+        }
+
+        private void AddAbilities(List<GenericAbilityGameData> abilities)
+        {
+            foreach (GenericAbilityGameData ability in abilities)
             {
                 ResourceManager.GetOrAddComponent<AbilityList>(gameObject).Add(new GenericAbility(ability));
             }

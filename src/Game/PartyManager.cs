@@ -67,9 +67,10 @@ namespace Game
             {
                 return trinket;
             }
-            for (int i = 0; equipment.GetWeaponSet(i) != null; ++i)
+            WeaponSet weaponSet;
+            for (int i = 0; (weaponSet = equipment.GetWeaponSet(i)) != null; ++i)
             {
-                foreach (Equippable weapon in new[] { equipment.GetWeaponSet(i).PrimaryWeapon, equipment.GetWeaponSet(i).SecondaryWeapon })
+                foreach (Equippable weapon in new[] { weaponSet.PrimaryWeapon, weaponSet.SecondaryWeapon })
                 {
                     if (weapon != null && weapon.IsTalkingItem)
                     {
