@@ -115,6 +115,22 @@ namespace Tests
         }
 
         [Fact]
+        public void PooledButtonsComeBackWithoutTheirLastNumeralOrRadio()
+        {
+            m_set.AddModalGroupPopoutButtons();
+            m_set.Clear();
+            m_set.AddEmpowerButton();
+            Assert.False(Buttons()[0].IsRadio);
+
+            m_set.Clear();
+            m_set.AddWeaponSetButtons(0);
+            m_set.AddWeaponSetButtons(1);
+            m_set.Clear();
+            m_set.AddAIToggles();
+            Assert.All(Buttons(), button => Assert.Equal((string.Empty, 1f, false), (button.CountLabel.text, button.CountLabel.alpha, button.IsRadio)));
+        }
+
+        [Fact]
         public void SortKeysPutTheSmallestFirstAsTheRadioAndDuplicatesDrop()
         {
             GenericAbilityGameData data = new GenericAbilityGameData { ID = Guid.NewGuid(), Icon = "chant" };

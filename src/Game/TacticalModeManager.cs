@@ -11,7 +11,8 @@ namespace Game
 
     /// <summary>
     /// Passes effect time on to what subscribed to it: in real time, every frame's time. In tactical
-    /// (turn-based) mode time moves by rounds instead, as each character's turn starts.
+    /// (turn-based) mode it passes none; a character's turn start advances only that character's own
+    /// timers, by one round of effect time.
     /// </summary>
     public static class TacticalModeManager
     {

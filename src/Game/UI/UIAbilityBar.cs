@@ -39,6 +39,10 @@ namespace Game.UI
 		{
 			button.gameObject.SetActive(false);
 			button.transform.SetParent(transform);
+			// Back to how a freshly built button is, so the next use starts clean.
+			button.CountLabel.text = string.Empty;
+			button.CountLabel.alpha = 1;
+			button.SetIsRadio(false);
 			m_pool.Add(button);
 		}
 
