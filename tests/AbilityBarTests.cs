@@ -169,7 +169,7 @@ namespace Tests
             QuickbarInventory quickbar = m_companion.gameObject.AddComponent<QuickbarInventory>();
             Equippable[] grimoires = { new Equippable { IsGrimoire = true }, new Equippable { IsGrimoire = true }, new Equippable { IsGrimoire = true, UiSlot = 5 } };
             Consumable potion = new Consumable { UiSlot = 1 };
-            quickbar.ItemList.AddRange(new Item[] { grimoires[2], potion, grimoires[0] });
+            quickbar.ItemList.AddRange(new Item[] { grimoires[2], potion, null, grimoires[0] });
             m_companion.GetComponent<Equipment>().CurrentItems.GrimoireOrTrinket = grimoires[1];
             m_set.AddGrimoireButtons();
             Assert.Equal(grimoires.OrderBy(item => item.GetUniqueID()), Buttons().Select(button => button.Target));

@@ -500,7 +500,7 @@ namespace Game.UI
 			{
 				// Quick items follow their UI slot order, not their inventory order. Null entries
 				// are skipped.
-				foreach (var item in quickbarInvent.ItemList.OrderBy(ii => ii.UiSlot))
+				foreach (var item in quickbarInvent.ItemList.OrderBy(ii => ii?.UiSlot))
 				{
 					if (item != null && condition(item))
 					{
