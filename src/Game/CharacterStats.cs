@@ -407,7 +407,7 @@ namespace Game
                     StringTableType.Gui, 3874), StatBreakdown.MultiplyStage.MultiplyPostAdd);
 
             maxHealth.Add(StatusEffectManager.CalculateValueForStat(StatusEffectType.MaxHealth, breakdown));
-            maxHealth = Mathf.Max(1f, (float)maxHealth); // Can't be below 1
+            maxHealth = Mathf.Max(1f, maxHealth); // Can't be below 1
             return maxHealth;
         }
 
@@ -429,7 +429,7 @@ namespace Game
             maxHealth.Multiply(StatusEffectManager.CalculateValueForStat(StatusEffectType.MaxHealthMultiplier, breakdown));
 
             maxHealth.Add(StatusEffectManager.CalculateValueForStat(StatusEffectType.MaxHealth, breakdown));
-            maxHealth = Mathf.Max(1f, (float)maxHealth); // Can't be below 1
+            maxHealth = Mathf.Max(1f, maxHealth); // Can't be below 1
             return maxHealth;
         }
 
@@ -965,19 +965,19 @@ namespace Game
         protected override void OnyxValidate()
         {
             base.OnyxValidate();
-            var npcApperance = GetComponent<NPCAppearance>();
-            if (npcApperance)
+            var npcAppearance = GetComponent<NPCAppearance>();
+            if (npcAppearance)
             {
-                npcApperance.OnValidate();
+                npcAppearance.OnValidate();
             }
         }
 
         public void OnGameDataReferenceSelected()
         {
-            var npcApperance = GetComponent<NPCAppearance>();
-            if (npcApperance)
+            var npcAppearance = GetComponent<NPCAppearance>();
+            if (npcAppearance)
             {
-                npcApperance.Regenerate();
+                npcAppearance.Regenerate();
             }
         }
 
@@ -1037,11 +1037,11 @@ namespace Game
                 ResourceManager.GetEffectsPrefab(blood.SlashEffect, blood);
             }
 
-            // The si callback is invoked last, after abilities, subscriptions and the blood
+            // StatsInitialized is raised last, after abilities, subscriptions and the blood
             // precache are in place.
-            if (si != null)
+            if (StatsInitialized != null)
             {
-                si(this, null);
+                StatsInitialized(this, null);
             }
 
             // The max health and flag caches are used only after this point. Before Start, every

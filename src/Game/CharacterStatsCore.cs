@@ -51,7 +51,6 @@ namespace Game
         private readonly Dictionary<CharacterClassGameData, CharacterClassLevelData> m_allClassLevelData = new Dictionary<CharacterClassGameData, CharacterClassLevelData>();
         private bool m_hasStartingAbilities;
         private int m_notifiedLevel;
-        private EventHandler si;
         private AIController m_aiController;
         private Mover m_mover;
         private Equipment m_equipment;
@@ -64,11 +63,7 @@ namespace Game
         /// <summary>
         /// Raised once the stats are initialized, at the end of Start.
         /// </summary>
-        public event EventHandler StatsInitialized
-        {
-            add { si += value; }
-            remove { si -= value; }
-        }
+        public event EventHandler StatsInitialized;
 
         public bool IsPartyMember { get; private set; }
 

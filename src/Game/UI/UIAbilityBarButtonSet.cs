@@ -146,9 +146,9 @@ namespace Game.UI
 				// Returns one button per modal group. A group with two or more matching abilities
 				// collapses into a popout. A group with fewer adds its ability directly, with
 				// index 0 as the radio.
-				var preciate = GetIsModalAbilityPredicate(group);
+				var predicate = GetIsModalAbilityPredicate(group);
 
-				var abilities = ParentSelector.SelectedObject.AbilityList.GetAbilities(preciate);
+				var abilities = ParentSelector.SelectedObject.AbilityList.GetAbilities(predicate);
 
 				if (abilities.AnyX(2))
 				{
@@ -156,7 +156,7 @@ namespace Game.UI
 				}
 				else
 				{
-					AddAbilityButtons(preciate, false, (button, index, ability) =>
+					AddAbilityButtons(predicate, false, (button, index, ability) =>
 					{
 						button.SetIsRadio(index == 0);
 					});
@@ -282,7 +282,7 @@ namespace Game.UI
 
 		public void AddMartialClassPopoutButton(CharacterClassGameData characterClass)
 		{
-			var button = AddButton(AbilityBarButtonType.SubmenuClassPoolAbilities, (IIcon)null, characterClass);
+			var button = AddButton(AbilityBarButtonType.SubmenuClassPoolAbilities, null, characterClass);
 			// The sprite name is built from the class DebugName, so each class needs an atlas
 			// entry named "actionBar_TallClass_" plus that name.
 			button.SetVisuals(new SpriteKey(UIAtlasManager.Instance.ActionBar, "actionBar_TallClass_" + characterClass.DebugName), UIInventoryBaseGridItem.GlowType.None);
@@ -310,7 +310,7 @@ namespace Game.UI
 		{
 			// spellLevel goes in as targetIndex, which the spell submenu button reads as
 			// m_targetIndex to count remaining casts.
-			var button = AddButton(AbilityBarButtonType.SubmenuSpells, new SpriteKey(UIAtlasManager.Instance.ActionBar, "actionbar_spellcast_blank"), null, spellLevel, UIInventoryBaseGridItem.GlowType.None);
+			AddButton(AbilityBarButtonType.SubmenuSpells, new SpriteKey(UIAtlasManager.Instance.ActionBar, "actionbar_spellcast_blank"), null, spellLevel, UIInventoryBaseGridItem.GlowType.None);
 		}
 
 		public static Predicate<GenericAbility> GetCanBeShownInSpellBar(int level)
@@ -381,8 +381,7 @@ namespace Game.UI
 						// A weapon allowed in both slots fills both halves. The second half
 						// repeats the first and is dimmed later.
 						backgroundOnly = weapon0.PermittedEquipmentSlot == PermittedEquipmentSlot.BothPrimaryAndSecondary;
-						var item = weapon0;
-						icon0Bg = UIInventoryBaseGridItem.GetGlowType(item);
+						icon0Bg = UIInventoryBaseGridItem.GetGlowType(weapon0);
 					}
 
 					if (backgroundOnly)
@@ -395,8 +394,7 @@ namespace Game.UI
 					{
 						weapon1 = weaponSet.SecondaryWeapon;
 						icon1 = weapon1.GetSpriteIcon();
-						var item = weapon1;
-						icon1Bg = UIInventoryBaseGridItem.GetGlowType(item);
+						icon1Bg = UIInventoryBaseGridItem.GetGlowType(weapon1);
 					}
 				}
 			}
@@ -547,9 +545,7 @@ namespace Game.UI
 						// buffer always reflects the abilities added in this call.
 						s_duplicateBuffer.Add(ability.GenericAbilityData);
 
-						AbilityBarButtonType buttonAction = action;
-
-						var button = AddButton(buttonAction, ability);
+						var button = AddButton(action, ability);
 						if (sortkey != null)
 						{
 							// The sort key is zero-padded to three digits so the string order
@@ -572,8 +568,7 @@ namespace Game.UI
 			// button.
 			if (sortkey != null && s_abilitySortBuffer.Count > 0)
 			{
-				var attempt = s_abilitySortBuffer.ToArray();
-				var sorted = attempt.OrderByDescending(tuple => tuple.First);
+				var sorted = s_abilitySortBuffer.OrderByDescending(tuple => tuple.First);
 
 				for (int i = 0; i < sorted.Count(); ++i)
 				{
